@@ -72,6 +72,7 @@ namespace CalvaVan.Mechanicus.UI
 			this.button1.Size = new System.Drawing.Size(80, 24);
 			this.button1.TabIndex = 1;
 			this.button1.Text = "button1";
+			this.button1.Click += new System.EventHandler(this.button1_Click);
 			// 
 			// MainForm
 			// 
@@ -243,6 +244,15 @@ namespace CalvaVan.Mechanicus.UI
 		{
 			world.Step(TimeScale*timerStep.Interval/1000);
 			Refresh();
+		}
+
+		private void button1_Click(object sender, System.EventArgs e)
+		{
+			if(openFileDialog1.ShowDialog()==DialogResult.OK)
+			{
+				world = new World(openFileDialog1.OpenFile());
+				Refresh();
+			}
 		}
 
 		private void MainForm_DoubleClick(object sender, System.EventArgs e)
