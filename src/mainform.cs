@@ -188,10 +188,10 @@ namespace CalvaVan.Mechanicus.UI
 			DrawRect(rectVectors,g);
 
 			rectVectors = new Vector[]{
-				r.Origin-r.Side1/2-r.Side2/2-r.Side3/2,
-				r.Origin-r.Side1/2-r.Side2/2+r.Side3/2,
-				r.Origin+r.Side1/2-r.Side2/2+r.Side3/2,
-				r.Origin+r.Side1/2-r.Side2/2-r.Side3/2};
+				r.Origin-r.Side1/2+r.Side2/2-r.Side3/2,
+				r.Origin-r.Side1/2+r.Side2/2+r.Side3/2,
+				r.Origin+r.Side1/2+r.Side2/2+r.Side3/2,
+				r.Origin+r.Side1/2+r.Side2/2-r.Side3/2};
 			DrawRect(rectVectors,g);
 
 			if(Double.IsNaN(r.Origin.X)||Double.IsNaN(r.Origin.Y)||Double.IsNaN(r.Origin.Z))
@@ -229,7 +229,10 @@ namespace CalvaVan.Mechanicus.UI
 			{
 				ps[i] = Projection((Vector)points[i]);
 			}
-			g.DrawPolygon(new Pen(Brushes.Red,2.0f),ps);
+			using(Pen pen = new Pen(Brushes.Red,2.0f))
+			{
+				g.DrawPolygon(pen,ps);
+			}
 		}
 
 		private void timerStep_Tick(object sender, System.EventArgs e)
