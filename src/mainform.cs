@@ -142,10 +142,9 @@ namespace CalvaVan.Mechanicus.UI
 		/// </summary>
 		private Point Projection(Vector v)
 		{
-			double scale = 1;
 			return new Point(
-				(int)((v.Y-v.X)*0.86602540378443864676*WorldScale/scale)+Size.Width/2,
-				(int)(((v.X+v.Y)/2-v.Z)*WorldScale/scale)+Size.Height/2);
+				(int)((v.Y-v.X)*0.86602540378443864676*WorldScale)+Size.Width/2,
+				(int)(((v.X+v.Y)/2-v.Z)*WorldScale)+Size.Height/2);
 		}
 
 		private void Draw(Box r, Graphics g)
